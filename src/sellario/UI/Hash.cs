@@ -1,0 +1,6 @@
+namespace sellario.UI
+{
+    internal class Hash<TKey, TValue>
+    {
+    }
+}
