@@ -1,6 +1,7 @@
 /*
  * Builds a request frame as text: a 4-byte big-endian id, one byte holding the route length, the
- * route's characters as single bytes, then the JSON body. For example, id 258 with route "chat"
+ * route's characters as single bytes, then the JSON body. Each byte becomes one character of the
+ * same code (ISO-8859-1), so bytes from 0x80 up survive. For example, id 258 with route "chat"
  * gives bytes 00 00 01 02 04 followed by the four route bytes.
  */
 using SimpleJson;
@@ -36,9 +37,9 @@ namespace sellario {
 
             string str = "";
             try {
-                str = Encoding.UTF8.GetString(buffer);
+                str = Encoding.GetEncoding(28591).GetString(buffer);
             } catch (Exception e) {
-                System.Console.WriteLine(string.Format("Error in new Encoding.UTF8.GetString:{0}", e.Message));                
+                System.Console.WriteLine(string.Format("Error in new Encoding.GetString:{0}", e.Message));                
             }
             return (str + jsonObject.ToString());
         }

@@ -89,7 +89,7 @@ namespace sellario
 
             try
             {
-                enterOptionSelect.IsChecked = true;
+                Function.getUserOperatePara(Define.isEntrtCreatedKey, ref enterOptionSelect);
             }
             catch
             {

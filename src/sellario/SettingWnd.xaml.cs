@@ -47,15 +47,15 @@ namespace sellario
             }
             else if (btn.Content.ToString() == ("通知设置"))
             {
-                scrollView.ScrollToVerticalOffset(lginSetCtl.Height);
+                scrollView.ScrollToVerticalOffset(lginSetCtl.ActualHeight);
             }
             else if (btn.Content.ToString() == ("热键设置"))
             {
-                scrollView.ScrollToVerticalOffset(lginSetCtl.Height + ntfySetCtl.Height);
+                scrollView.ScrollToVerticalOffset(lginSetCtl.ActualHeight + ntfySetCtl.ActualHeight);
             }
             else
             {
-                scrollView.ScrollToVerticalOffset(lginSetCtl.Height + ntfySetCtl.Height + hotKeySetCtl.Height);
+                scrollView.ScrollToVerticalOffset(lginSetCtl.ActualHeight + ntfySetCtl.ActualHeight + hotKeySetCtl.ActualHeight);
             }
         }
 
