@@ -41,6 +41,7 @@ namespace sellario
             cefWebView.Visibility = Visibility.Hidden;
             cefWebView.webBrowser.FrameLoadEnd += onFrameLoadEnd;
             NotifyIcon.initShow();
+            loadLastHotKeySet();
         }
         public bool addGlobalHotKey(ref int hotKeyCode, string hotKeyString,HotKey.KeyModifiers fsModifiers, int vk) 
         {

@@ -2,6 +2,21 @@ using System;
 
 namespace Zalsabex.WpfDialogManagement.Contracts
 {
+    public interface IDialog
+    {
+        string Caption { get; set; }
+
+        string OkText { get; set; }
+
+        string CancelText { get; set; }
+
+        Action Ok { get; set; }
+
+        Action Cancel { get; set; }
+
+        void Show();
+    }
+
     /// <summary>
     /// Interface that describes a dialog, which is able to display plain messages
     /// using a DialogManager
