@@ -55,6 +55,8 @@ namespace sellario
             }
             if (User.isLoginCompany() && getSyncInfoTask == null)
             {
+                getSyncInfoTask = new GetSyncInfoTask();
+                getSyncInfoTask.execute();
                 SocketToServer.startConncet(true);
             }
             else if (User.isLogin())
@@ -69,5 +71,22 @@ namespace sellario
         }
 
         private static readonly Lazy<DataManager> lazy = new Lazy<DataManager>(() => new DataManager());
+    }
+
+    class GetSyncInfoTask : AsynTask
+    {
+        public GetSyncInfoTask()
+        {
+            setDelegate(null, () => NetWork.GetInfo4Sync(User.GetCurCompanyId(), "", ""), result =>
+            {
+                CompanySyncInfo info = result as CompanySyncInfo;
+                if (NetWork.checkServerResult(info))
+                {
+                    DataManager.Instance.GroupTree = info.Groups_tree;
+                    DataManager.Instance.TempGroups = info.Groups_temp;
+                    User.Me().Com_info.buildPersonCache(info.Groups_tree);
+                }
+            });
+        }
     }
 }

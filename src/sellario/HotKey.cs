@@ -42,8 +42,4 @@ namespace sellario
         CREATE_TASK_TO_SERVER = 3,
         READ_DYNAMIC_INFO = 7
     }
-
-    class GetSyncInfoTask : AsynTask
-    {
-    }
 }

@@ -135,6 +135,19 @@ namespace sellario.Tests
             Assert.DoesNotContain(NetWork.getNotReadFeedsAndFlows().Data.Feeds, item => item.Feed_id == dailyLog.Feed_id);
         }
 
+        [Fact]
+        public void companySyncFillsThePersonCacheThatChatPopupsNameTheSenderFrom()
+        {
+            Assert.Null(User.Me().Com_info.getUserWithId("1002"));
+            new GetSyncInfoTask().execute();
+            for (int i = 0; i < 100 && User.Me().Com_info.getUserWithId("1002") == null; i++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.Equal("Bob Lee", User.Me().Com_info.getUserWithId("1002").Nickname);
+            Assert.Equal("g2002", DataManager.Instance.GroupTree.getGroupWithId("g2002").Group_id);
+        }
+
         private PomeloClient enter(string userId, Action<JsonObject, string> onChat)
         {
             ManualResetEvent entered = new ManualResetEvent(false);
