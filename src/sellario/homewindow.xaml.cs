@@ -50,6 +50,10 @@ namespace sellario
 
         private void MouseDown_Exit(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                Close();
+            }
         }
 
         private void MouseDown_Minimize(object sender, System.Windows.Input.MouseButtonEventArgs e)

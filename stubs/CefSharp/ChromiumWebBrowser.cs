@@ -30,7 +30,13 @@ namespace CefSharp.WinForms
         public void Load(string url)
         {
             Address = url;
-            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(url));
+            Timer loaded = new Timer { Interval = 1 };
+            loaded.Tick += (sender, e) =>
+            {
+                loaded.Dispose();
+                FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(url));
+            };
+            loaded.Start();
         }
 
         public void Reload()
