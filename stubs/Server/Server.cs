@@ -12,13 +12,6 @@ using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
-    public class LogReport
-    {
-        public string Name { get; set; }
-        public string Data { get; set; }
-        public string System { get; set; }
-    }
-
     public partial class Server : IDisposable
     {
         private const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
@@ -34,7 +27,6 @@ namespace StandInServer
         private readonly Dictionary<string, JObject> tokens = new Dictionary<string, JObject>();
         private readonly Dictionary<string, JObject> jwts = new Dictionary<string, JObject>();
         private readonly Dictionary<string, JObject> working = new Dictionary<string, JObject>();
-        private readonly List<LogReport> reports = new List<LogReport>();
         private int nextWorkId = 4001;
 
         private class Call
@@ -67,7 +59,6 @@ namespace StandInServer
             routes = new Dictionary<string, Func<Call, JObject>>(StringComparer.OrdinalIgnoreCase)
             {
                 ["users/newLogin"] = Login,
-                ["companyext/getUserCompanies"] = UserCompanies,
                 ["companyext/getInfo4Sync"] = Info4Sync,
                 ["task/newCreate"] = CreateTask,
                 ["taskext/getHomeTasksByUserId"] = HomeTasks,
@@ -77,7 +68,6 @@ namespace StandInServer
                 ["working/getNowWorking"] = NowWorking,
                 ["Smartapp/getAppsByUid"] = AppsByUid,
                 ["feed/getNotReadFeedsAndFlows"] = UnreadFeeds,
-                ["feed/getHomeFeedsByModule"] = FeedsByModule,
                 ["feed/readHomeFeeds"] = ReadFeed,
                 ["versions/getUpdateInfo"] = UpdateInfo,
                 ["feedback/submitLog"] = SubmitLog
@@ -86,17 +76,6 @@ namespace StandInServer
             http.Start();
             new Thread(ServeRest) { IsBackground = true }.Start();
             StartMessages(msgPort);
-        }
-
-        public IList<LogReport> Reports
-        {
-            get
-            {
-                lock (sync)
-                {
-                    return reports.ToList();
-                }
-            }
         }
 
         public void Dispose()
@@ -252,11 +231,6 @@ namespace StandInServer
             JObject reply = Ok(profile);
             reply["jwt"] = jwt;
             return reply;
-        }
-
-        private JObject UserCompanies(Call call)
-        {
-            return Ok(new JArray(CompaniesOf(call.User).Select(CompanyView)));
         }
 
         private JObject Info4Sync(Call call)
@@ -474,21 +448,6 @@ namespace StandInServer
             });
         }
 
-        private JObject FeedsByModule(Call call)
-        {
-            JObject company = CompanyOf(call);
-            if (company == null)
-            {
-                return Fail("company");
-            }
-            IEnumerable<JObject> found = FeedsOf(Str(call.User, "id"), company).Where(f => call["module"] == "" || Str(f, "module") == call["module"]);
-            return Ok(new JObject
-            {
-                ["feeds"] = new JArray(Page(found, call)),
-                ["tableapps"] = new JArray()
-            });
-        }
-
         private JObject ReadFeed(Call call)
         {
             JObject feed = feeds.Children<JObject>().FirstOrDefault(f => Str(f, "user_id") == Str(call.User, "id")
@@ -517,7 +476,7 @@ namespace StandInServer
 
         private JObject SubmitLog(Call call)
         {
-            reports.Add(new LogReport { Name = call["name"], Data = call["data"], System = call["system"] });
+            Console.WriteLine("crash report " + call["name"] + ": " + call["data"].Split('\n')[0]);
             return Ok(null);
         }
 

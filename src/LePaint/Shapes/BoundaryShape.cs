@@ -57,7 +57,9 @@ namespace LePaint.Shapes
             get { return new Pen(currentBrushColor, currentBrushThickness); }
         }
 
-        internal abstract void Draw(DrawingContext drawingContext);
+        internal virtual void Draw(DrawingContext drawingContext)
+        {
+        }
 
         protected override void OnRender(DrawingContext drawingContext)
         {
@@ -97,39 +99,6 @@ namespace LePaint.Shapes
             Vector offset = ptCurrent - ptPrevious;
             bounds.Offset(offset);
             ptOrigin = Common.MovePoint(ptOrigin, new Point(offset.X, offset.Y));
-        }
-
-        /// <summary>
-        /// Corners of a regular polygon or star inscribed in r, starting at the top. With an inner
-        /// ratio below 1, outer and inner corners alternate, giving 2 * count points.
-        /// </summary>
-        protected static Point[] RadialPoints(Rect r, int count, double innerRatio)
-        {
-            int steps = innerRatio < 1 ? count * 2 : count;
-            Point[] pts = new Point[steps];
-            Point c = new Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
-            for (int i = 0; i < steps; i++)
-            {
-                double a = -Math.PI / 2 + 2 * Math.PI * i / steps;
-                double k = (innerRatio < 1 && i % 2 == 1) ? innerRatio : 1;
-                pts[i] = new Point(c.X + k * r.Width / 2 * Math.Cos(a), c.Y + k * r.Height / 2 * Math.Sin(a));
-            }
-            return pts;
-        }
-
-        protected static Geometry PolygonGeometry(Point[] pts, bool closed)
-        {
-            StreamGeometry geometry = new StreamGeometry();
-            using (StreamGeometryContext ctx = geometry.Open())
-            {
-                ctx.BeginFigure(pts[0], false, closed);
-                for (int i = 1; i < pts.Length; i++)
-                {
-                    ctx.LineTo(pts[i], true, false);
-                }
-            }
-            geometry.Freeze();
-            return geometry;
         }
     }
 }

@@ -1,9 +1,9 @@
 /*
- * Shapes drawn inside their bounds as outlines in the current brush colour and thickness. Each
- * has a point constructor, a private parameterless one and a ToString with its name.
+ * Shapes laid out in their bounds. LeRectangle and OvalShape draw their outline in the current
+ * brush colour and thickness; the others, which no capture tool makes, draw nothing. Each has a
+ * point constructor, a private parameterless one and a ToString with its name.
  */
 using System;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
@@ -18,13 +18,6 @@ namespace LePaint.Shapes
 
         private Parallelogram()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            double skew = bounds.Width / 4;
-            Point[] pts = { new Point(bounds.Left + skew, bounds.Top), bounds.TopRight, new Point(bounds.Right - skew, bounds.Bottom), bounds.BottomLeft };
-            drawingContext.DrawGeometry(null, OutlinePen, PolygonGeometry(pts, true));
         }
 
         public override String ToString()
@@ -44,11 +37,6 @@ namespace LePaint.Shapes
         {
         }
 
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            drawingContext.DrawGeometry(null, OutlinePen, PolygonGeometry(RadialPoints(bounds, 4, 1), true));
-        }
-
         public override String ToString()
         {
             return "Rhombus";
@@ -64,21 +52,6 @@ namespace LePaint.Shapes
 
         private Cube()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            double d = Math.Min(bounds.Width, bounds.Height) / 4;
-            Rect front = new Rect(bounds.Left, bounds.Top + d, Math.Max(0, bounds.Width - d), Math.Max(0, bounds.Height - d));
-            Rect back = front;
-            back.Offset(d, -d);
-            Pen pen = OutlinePen;
-            drawingContext.DrawRectangle(null, pen, front);
-            drawingContext.DrawRectangle(null, pen, back);
-            drawingContext.DrawLine(pen, front.TopLeft, back.TopLeft);
-            drawingContext.DrawLine(pen, front.TopRight, back.TopRight);
-            drawingContext.DrawLine(pen, front.BottomLeft, back.BottomLeft);
-            drawingContext.DrawLine(pen, front.BottomRight, back.BottomRight);
         }
 
         public override String ToString()
@@ -98,18 +71,6 @@ namespace LePaint.Shapes
         {
         }
 
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            double rx = bounds.Width / 2;
-            double ry = bounds.Height / 8;
-            double cx = bounds.Left + rx;
-            Pen pen = OutlinePen;
-            drawingContext.DrawEllipse(null, pen, new Point(cx, bounds.Top + ry), rx, ry);
-            drawingContext.DrawEllipse(null, pen, new Point(cx, bounds.Bottom - ry), rx, ry);
-            drawingContext.DrawLine(pen, new Point(bounds.Left, bounds.Top + ry), new Point(bounds.Left, bounds.Bottom - ry));
-            drawingContext.DrawLine(pen, new Point(bounds.Right, bounds.Top + ry), new Point(bounds.Right, bounds.Bottom - ry));
-        }
-
         public override String ToString()
         {
             return "Cylinder";
@@ -127,11 +88,6 @@ namespace LePaint.Shapes
         {
         }
 
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            drawingContext.DrawGeometry(null, OutlinePen, PolygonGeometry(RadialPoints(bounds, 5, 0.382), true));
-        }
-
         public override String ToString()
         {
             return "FiveStar";
@@ -147,11 +103,6 @@ namespace LePaint.Shapes
 
         private PolyStar()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            drawingContext.DrawGeometry(null, OutlinePen, PolygonGeometry(RadialPoints(bounds, 8, 0.5), true));
         }
 
         public override String ToString()
@@ -216,16 +167,6 @@ namespace LePaint.Shapes
         {
         }
 
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            double y = bounds.Top + bounds.Height / 2;
-            double head = Math.Min(bounds.Width / 3, bounds.Height / 2);
-            Pen pen = OutlinePen;
-            drawingContext.DrawLine(pen, new Point(bounds.Left, y), new Point(bounds.Right, y));
-            drawingContext.DrawLine(pen, new Point(bounds.Right - head, y - head), new Point(bounds.Right, y));
-            drawingContext.DrawLine(pen, new Point(bounds.Right - head, y + head), new Point(bounds.Right, y));
-        }
-
         public override String ToString()
         {
             return "ArrowShape";
@@ -234,10 +175,6 @@ namespace LePaint.Shapes
 
     public class TextShape : BoundaryShape
     {
-        public String Text { get; set; }
-
-        private double fontSize = EditCanvasCfg.CurrentFont.Size;
-
         public TextShape(Point pt)
             : base(pt)
         {
@@ -245,17 +182,6 @@ namespace LePaint.Shapes
 
         private TextShape()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            FormattedText text = new FormattedText(Text ?? "", CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
-                new Typeface(SystemFonts.MessageFontFamily.Source), fontSize, currentBrushColor);
-            if (bounds.Width > 0)
-            {
-                text.MaxTextWidth = bounds.Width;
-            }
-            drawingContext.DrawText(text, bounds.TopLeft);
         }
 
         public override String ToString()
@@ -273,13 +199,6 @@ namespace LePaint.Shapes
 
         private ZoneShape()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            Pen pen = OutlinePen;
-            pen.DashStyle = DashStyles.Dash;
-            drawingContext.DrawRectangle(null, pen, bounds);
         }
 
         public override String ToString()

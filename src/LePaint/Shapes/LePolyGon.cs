@@ -1,10 +1,9 @@
 /*
- * A regular polygon of TotalPoints corners inscribed in the bounds, drawn as an outline in the
- * current brush colour and thickness.
+ * A polygon of TotalPoints corners laid out in its bounds; no capture tool makes one, and it draws
+ * nothing.
  */
 using System;
 using System.Windows;
-using System.Windows.Media;
 
 namespace LePaint.Shapes
 {
@@ -19,15 +18,6 @@ namespace LePaint.Shapes
 
         public LePolyGon()
         {
-        }
-
-        internal override void Draw(DrawingContext drawingContext)
-        {
-            if (TotalPoints < 3)
-            {
-                return;
-            }
-            drawingContext.DrawGeometry(null, OutlinePen, PolygonGeometry(RadialPoints(bounds, TotalPoints, 1), true));
         }
 
         public override String ToString()
