@@ -135,41 +135,47 @@ namespace sellario
 
         public static void saveObject(object obj, string path)
         {
-            if (toSaveFileList.Count == 0)
+            lock (toSaveFileList)
             {
-                toSaveFileList.Add(new SaveFileInfo(path, obj));
-                timer.Enabled = true;
-                timer.Start();
-                return;
-            }
-            bool found = false;
-            foreach (SaveFileInfo info in toSaveFileList)
-            {
-                if (path.Equals(info.path))
+                if (toSaveFileList.Count == 0)
                 {
-                    info.obj = obj;
-                    found = true;
-                    break;
+                    toSaveFileList.Add(new SaveFileInfo(path, obj));
+                    timer.Enabled = true;
+                    timer.Start();
+                    return;
                 }
-            }
-            if (!found)
-            {
-                toSaveFileList.Add(new SaveFileInfo(path, obj));
+                bool found = false;
+                foreach (SaveFileInfo info in toSaveFileList)
+                {
+                    if (path.Equals(info.path))
+                    {
+                        info.obj = obj;
+                        found = true;
+                        break;
+                    }
+                }
+                if (!found)
+                {
+                    toSaveFileList.Add(new SaveFileInfo(path, obj));
+                }
             }
         }
 
         private static void timer_fired(object sender, ElapsedEventArgs e)
         {
-            if (saveThread == null)
+            lock (toSaveFileList)
             {
-                saveThread = new Thread(threadRun);
-                List<SaveFileInfo> list = new List<SaveFileInfo>(toSaveFileList);
-                toSaveFileList.Clear();
-                saveThread.Start(list);
-                return;
+                if (saveThread == null)
+                {
+                    saveThread = new Thread(threadRun);
+                    List<SaveFileInfo> list = new List<SaveFileInfo>(toSaveFileList);
+                    toSaveFileList.Clear();
+                    saveThread.Start(list);
+                    return;
+                }
+                timer.Enabled = true;
+                timer.Start();
             }
-            timer.Enabled = true;
-            timer.Start();
         }
 
         public static void threadRun(object obj)
@@ -178,14 +184,24 @@ namespace sellario
             int count = 0;
             foreach (SaveFileInfo info in list)
             {
-                doSaveObject(info.obj, info.path);
+                try
+                {
+                    doSaveObject(info.obj, info.path);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.Message);
+                }
                 count++;
                 if (count % 5 == 0)
                 {
                     Thread.Sleep(200);
                 }
             }
-            saveThread = null;
+            lock (toSaveFileList)
+            {
+                saveThread = null;
+            }
         }
     }
 }

@@ -32,6 +32,7 @@ namespace sellario
 
         private void init()
         {
+            bgWorker.WorkerSupportsCancellation = true;
             bgWorker.DoWork += new DoWorkEventHandler(doBackgroundWork);
             bgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerCompleted);
         }
@@ -87,6 +88,10 @@ namespace sellario
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                workerThread = null;
             }
         }
 

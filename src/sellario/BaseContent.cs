@@ -40,6 +40,10 @@ namespace sellario
                         {
                             field.SetValue(newObj, ((BaseContent)(fieldValue)).deepCopy());
                         }
+                        else
+                        {
+                            field.SetValue(newObj, fieldValue);
+                        }
                     }
                     else if (member.MemberType == MemberTypes.Property)
                     {
@@ -55,6 +59,10 @@ namespace sellario
                             else if (propValue is BaseContent)
                             {
                                 pInfo.SetValue(newObj, ((BaseContent)(propValue)).deepCopy(), null);
+                            }
+                            else
+                            {
+                                pInfo.SetValue(newObj, propValue, null);
                             }
                         }
                     }// end if

@@ -63,7 +63,7 @@ namespace sellario
         /// <returns></returns>
         public Boolean isSendChatByP2P()
         {
-            if (Type.Equals(Define.ChatTypeSystem) && this.From.Equals("system"))
+            if (Define.ChatTypeSystem.Equals(Type) && "system".Equals(this.From))
             {
                 return false;
             }

@@ -202,7 +202,7 @@ namespace sellario
             this.Left = LocationWindow.WindowWidth - 310;
             this.Top = 0;
 
-            IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+            IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle();
             int oldStyle = GetWindowLong(hwnd, GWL_EXSTYLE);
             SetWindowLong(hwnd, GWL_EXSTYLE, oldStyle | WS_EX_NOACTIVATE);
         }

@@ -44,7 +44,10 @@ namespace sellario
 
         public ImageCache()
         {
-            stAllImageCache.Add(this);
+            lock (stImageView2UrlMap)
+            {
+                stAllImageCache.Add(this);
+            }
         }
 
         public static string getImageLocalPathWithMd5(string md5)
@@ -63,9 +66,12 @@ namespace sellario
             bool ret = true;
             ImageQueueInfo info = null;
 
-            if (stImageView2UrlMap.TryGetValue(img, out info) && !info.url.Equals(url))
+            lock (stImageView2UrlMap)
             {
-                ret = false;
+                if (stImageView2UrlMap.TryGetValue(img, out info) && !info.url.Equals(url))
+                {
+                    ret = false;
+                }
             }
             return ret;
         }
@@ -87,9 +93,9 @@ namespace sellario
 
         private static void DownloadImage()
         {
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
                     ImageQueueInfo info = null;
                     lock (stDownloadList)
@@ -115,12 +121,12 @@ namespace sellario
                                 {
                                     Uri uri = new Uri(info.url);
                                     String md5 = info.md5();
-                                    if ("http".Equals(uri.Scheme, StringComparison.CurrentCultureIgnoreCase))
+                                    if ("http".Equals(uri.Scheme, StringComparison.CurrentCultureIgnoreCase) || "https".Equals(uri.Scheme, StringComparison.CurrentCultureIgnoreCase))
                                     {
                                         image = getCacheImageFromDisk(getImageLocalPathWithMd5(md5));
                                         if (image == null)
                                         {
-                                            WebClient WebClientObj = new WebClient();
+                                            using (WebClient WebClientObj = new WebClient())
                                             using (MemoryStream ms = new MemoryStream(WebClientObj.DownloadData(uri)))
                                             {
                                                 FileInfo file = Function.createFileIfNoExsit(getImageLocalPathWithMd5(md5));
@@ -147,7 +153,10 @@ namespace sellario
                                         }
                                         triggerImageDownloadEnd(info, image);
                                         // 添加到缓存图片中
-                                        info.queue.cacheImageList.Add(md5, image);
+                                        lock (stImageView2UrlMap)
+                                        {
+                                            info.queue.cacheImageList.Add(md5, image);
+                                        }
                                     }
                                 }
                                 catch (Exception e)
@@ -155,9 +164,12 @@ namespace sellario
                                     Console.WriteLine(e.Message); /* Image *not downloaded* */
                                 }
                             }
-                            if (isLastestImageUrl(info.image, info.url)) // 添加此检查可以防止 图片的特殊情况的出现。
+                            lock (stImageView2UrlMap)
                             {
-                                stImageView2UrlMap.Remove(info.image);
+                                if (isLastestImageUrl(info.image, info.url)) // 添加此检查可以防止 图片的特殊情况的出现。
+                                {
+                                    stImageView2UrlMap.Remove(info.image);
+                                }
                             }
                         }
                     }
@@ -172,25 +184,29 @@ namespace sellario
                         }
                     }
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.Message);
+                }
             }
         }
 
         public BitmapImage getCacheImage(String url)
         {
-            BitmapImage image = getCacheImageInSelf(url);
-            if (image == null)
+            lock (stImageView2UrlMap)
             {
-                string md5 = Function.md5(url);
-                image = getCacheImageExcludeSelf(url);
-                if (image != null)
+                BitmapImage image = getCacheImageInSelf(url);
+                if (image == null)
                 {
-                    cacheImageList.Add(md5, image);
+                    string md5 = Function.md5(url);
+                    image = getCacheImageExcludeSelf(url);
+                    if (image != null)
+                    {
+                        cacheImageList.Add(md5, image);
+                    }
                 }
+                return image;
             }
-            return image;
         }
 
         public static BitmapImage getCacheImageFromDisk(String diskPath)
@@ -237,7 +253,10 @@ namespace sellario
                 url = url,
                 image = img
             };
-            stImageView2UrlMap[img] = info;
+            lock (stImageView2UrlMap)
+            {
+                stImageView2UrlMap[img] = info;
+            }
             BitmapImage image = getCacheImage(url);
             if (image == null)
             {
@@ -255,13 +274,16 @@ namespace sellario
 
         public void finalize()
         {
-            stAllImageCache.Remove(this);
-            cacheImageList.Clear();
-            foreach (ImageQueueInfo info in new List<ImageQueueInfo>(stImageView2UrlMap.Values))
+            lock (stImageView2UrlMap)
             {
-                if (info.queue == this)
+                stAllImageCache.Remove(this);
+                cacheImageList.Clear();
+                foreach (ImageQueueInfo info in new List<ImageQueueInfo>(stImageView2UrlMap.Values))
                 {
-                    stImageView2UrlMap.Remove(info.image);
+                    if (info.queue == this)
+                    {
+                        stImageView2UrlMap.Remove(info.image);
+                    }
                 }
             }
             lock (stDownloadList)

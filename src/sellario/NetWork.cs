@@ -10,7 +10,7 @@ namespace sellario
   {
     public static RestClient client;
 
-    public static String NET_HOME = "http://api.workspace.example/groups_encrypt";
+    public static String NET_HOME = "https://api.workspace.example/groups_encrypt";
     public static String LoginStep1Url = "/services/rest/users/loginStep1/json?";
     public static String NewLoginUrl = "/services/rest/users/newLogin/json?";
 
@@ -411,7 +411,7 @@ namespace sellario
       request.AddParameter("name", filename);
       request.AddParameter("data", stacktrace);
       request.AddParameter("system", "windows");
-      RestClient errorClient = new RestClient("http://api.workspace.example/groups");
+      RestClient errorClient = new RestClient("https://api.workspace.example/groups");
 
       BaseContent result = httpPostWithClient<BaseContent>(request, errorClient);
       return result;

@@ -155,7 +155,7 @@ namespace sellario
                 var elaspeMinute = diff.Ticks / (10000000L * 60);
                 if (elaspeMinute >= 3)
                 {
-                    requestForUpdateInfoList();
+                    Dispatcher.BeginInvoke(new Action(requestForUpdateInfoList));
                     CusAppContentManger.loadCusAppData();
                     lastRefreshTime = DateTime.Now;
                 }
@@ -441,10 +441,10 @@ namespace sellario
                     // 刷新网页
                     var strJs = "loadTodayTask()";
                     web.ExcuteScriptAsync(strJs);
-                    allTaskInfoList.Insert(0, result.Data);
-                    refreshListView();
-                    this.taskContentBox.Text = "";
                 }
+                allTaskInfoList.Insert(0, result.Data);
+                refreshListView();
+                this.taskContentBox.Text = "";
             }
             else
             {

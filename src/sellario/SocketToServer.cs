@@ -2,9 +2,9 @@
  * Keeps one process-wide connection to the messaging service in static fields. startConncet opens
  * queryClient to the gate on port 3014. When that connects, onConnect asks the gate for an entry
  * server, opens client there and drops queryClient. When client connects, onConnect registers the
- * user and company and subscribes to onChat pushes. Disconnects and errors go through checkRetry,
- * which restarts the whole chain until the retry budget runs out, and results reach WebMainWindow
- * through its dispatcher.
+ * user and company and subscribes to onChat pushes. Disconnects, errors and a refused entry query
+ * go through checkRetry, which restarts the whole chain until the retry budget runs out, and
+ * results reach WebMainWindow through its dispatcher.
  */
 using System;
 using SocketIOClient;
@@ -43,13 +43,14 @@ namespace sellario {
 
         /// <summary>
         /// Pass true for a fresh attempt; the retry path passes false so the count keeps falling.
-        /// An open client is torn down first, and nothing starts while no user is logged in.
+        /// Any earlier gate or entry client is torn down first, and nothing starts while no user is
+        /// logged in.
         /// </summary>
         public static void startConncet(bool restRetryCount) {
             if (restRetryCount) {
                 SocketToServer.RetryCount = SocketToServer.MAX_RETRY_COUNT;
             }
-            if (SocketToServer.isConnect()) {
+            if (SocketToServer.queryClient != null || SocketToServer.client != null) {
                 SocketToServer.stopConnect();
             }
             if (User.isLogin()) {
@@ -109,7 +110,7 @@ namespace sellario {
                 jo["user_id"] = User.Me().Id;
                 SocketToServer.queryClient.request("gate.gateHandler.queryEntry", jo, result => {
                     int code = Convert.ToInt32(result["code"]);
-                    // Any other code leaves queryClient open, and no entry connection is made.
+                    // Any other code draws on the retry budget, like a disconnect.
                     if (code == 200) {
                         string host = (string)result["host"];
                         int port = Convert.ToInt32(result["port"]);
@@ -120,6 +121,8 @@ namespace sellario {
 
                         SocketToServer.queryClient.disconnect();
                         SocketToServer.queryClient = null;
+                    } else {
+                        checkRetry();
                     }
                 });
             } else if (SocketToServer.client == c) {

@@ -209,7 +209,7 @@ namespace sellario
         static Define()
         {
             WEB_APP_URL = "https://web.taskapp.example/?device=Windows";
-            DOWNLOAD_WIN_URL = "http://app.taskapp.example/taskapp.exe";
+            DOWNLOAD_WIN_URL = "https://app.taskapp.example/taskapp.exe";
             APP_PATH = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Jalmelix";
             PIC_PATH = APP_PATH + "/ImageDir/";
             FILE_PATH = APP_PATH + "/FileDir/";

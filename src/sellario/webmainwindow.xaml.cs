@@ -51,6 +51,7 @@ namespace sellario
             HwndSource source;
             WindowInteropHelper wih = new WindowInteropHelper(this);
             source = HwndSource.FromHwnd(wih.Handle);
+            source.RemoveHook(new HwndSourceHook(MainWindowProc));
             source.AddHook(new HwndSourceHook(MainWindowProc));
             hotKeyCode = HotKey.GlobalAddAtom(hotKeyString);
             bool status = HotKey.RegisterHotKey(wih.Handle, hotKeyCode, fsModifiers, vk);
@@ -64,7 +65,7 @@ namespace sellario
             HwndSource source;
             WindowInteropHelper wih = new WindowInteropHelper(this);
             source = HwndSource.FromHwnd(wih.Handle);
-            source.AddHook(new HwndSourceHook(MainWindowProc));
+            source.RemoveHook(new HwndSourceHook(MainWindowProc));
             return HotKey.UnregisterHotKey(wih.Handle, hotKeyCode);
         }
         private void registWndProc()

@@ -72,7 +72,7 @@ namespace StandInServer
                 ["versions/getUpdateInfo"] = UpdateInfo,
                 ["feedback/submitLog"] = SubmitLog
             };
-            http.Prefixes.Add("http://*:" + restPort + "/");
+            http.Prefixes.Add((restPort == 443 ? "https" : "http") + "://*:" + restPort + "/");
             http.Start();
             new Thread(ServeRest) { IsBackground = true }.Start();
             StartMessages(msgPort);
@@ -86,7 +86,7 @@ namespace StandInServer
 
         public static void Main(string[] args)
         {
-            int restPort = args.Length > 0 ? int.Parse(args[0]) : 80;
+            int restPort = args.Length > 0 ? int.Parse(args[0]) : 443;
             int msgPort = args.Length > 1 ? int.Parse(args[1]) : 3014;
             using (new Server(restPort, msgPort))
             {

@@ -34,6 +34,16 @@ namespace sellario.Tests
         }
 
         [Fact]
+        public void deepCopyKeepsValuesThatAreNotCloneable()
+        {
+            TaskInfo info = task(Define.JOB_STATE_NORMAL, null, null);
+            info.Owners = new List<GroupUser> { new GroupUser { User_id = "u2" } };
+            TaskInfo copy = (TaskInfo)info.deepCopy();
+            Assert.Equal(Define.JOB_STATE_NORMAL, copy.Statu);
+            Assert.Equal("u2", copy.Owners[0].User_id);
+        }
+
+        [Fact]
         public void isMeCompleteForNonOwnerCompletedAndDoingOwner()
         {
             User.setUser(new UserProfile { Id = "u1" });

@@ -139,7 +139,9 @@ namespace sellario.Tests
         public void companySyncFillsThePersonCacheThatChatPopupsNameTheSenderFrom()
         {
             Assert.Null(User.Me().Com_info.getUserWithId("1002"));
-            new GetSyncInfoTask().execute();
+            GetSyncInfoTask task = new GetSyncInfoTask();
+            task.cancel();
+            task.execute();
             for (int i = 0; i < 100 && User.Me().Com_info.getUserWithId("1002") == null; i++)
             {
                 Thread.Sleep(50);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace sellario.Tests
@@ -37,6 +39,18 @@ namespace sellario.Tests
             User.setUser(new UserProfile { Id = userA });
             Function.getUserOperatePara(Define.msgPopUpKey, ref value);
             Assert.False(value);
+        }
+
+        [Fact]
+        public void aQueuedSaveThatFailsLeavesLaterSavesWritten()
+        {
+            string notADirectory = Path.GetTempFileName();
+            string kept = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dat");
+            AsynFileHelper.saveObject("lost", Path.Combine(notADirectory, "config.dat"));
+            Thread.Sleep(2500);
+            AsynFileHelper.saveObject("kept", kept);
+            Thread.Sleep(2500);
+            Assert.Equal("kept", AsynFileHelper.readObject(kept));
         }
 
         [Fact]

@@ -74,11 +74,15 @@ namespace LePaint.Shapes
         /// <param name="drawingContext">The drawing context.</param>
         internal override void Draw(DrawingContext drawingContext)
         {
+            if (points.Count == 0)
+            {
+                return;
+            }
             PathGeometry pge = new PathGeometry();
             PathFigure pFigure = new PathFigure();
 
-            // At least one recorded point is required, because points[0] is read. The first
-            // segment has zero length, since the loop starts at that same point.
+            // Nothing is drawn before the first recorded move. The first segment has zero length,
+            // since the loop starts at that same point.
             pFigure.StartPoint = points[0];
 
             foreach (Point item in points)
