@@ -75,7 +75,7 @@ namespace sellario
 
         /// <summary>
         /// Rows with no data ignore clicks. The owner list box is required because the feed branch
-        /// reports event 7 through it.
+        /// reports ShowFeedDetail_EventCode through it.
         /// </summary>
         public void onMouseLeftButtonUp(object sender, MouseEventArgs e)
         {
@@ -107,7 +107,7 @@ namespace sellario
             }
             else if (mItemData.GetType() == typeof(FeedItem))
             {
-                mListBox.onItemEvent(7, mItemData);
+                mListBox.onItemEvent(Define.ShowFeedDetail_EventCode, mItemData);
 
                 FeedItem feedItem = (FeedItem)mItemData;
                 string s = feedItem.Params.Identify_id;
@@ -216,14 +216,14 @@ namespace sellario
         }
 
         /// <summary>
-        /// Acts only on task rows, because mTaskInfo is set only for TaskInfo data. Event 1 is sent
+        /// Acts only on task rows, because mTaskInfo is set only for TaskInfo data. TaskComplete_EventCode is sent
         /// before the request starts.
         /// </summary>
         public void onCkBoxChecked(object sender, RoutedEventArgs e)
         {
             if (mListBox != null && mTaskInfo != null)
             {
-                mListBox.onItemEvent(1, mTaskInfo);
+                mListBox.onItemEvent(Define.TaskComplete_EventCode, mTaskInfo);
 
                 BackgroundWorker bg = new BackgroundWorker();
                 bg.DoWork += new DoWorkEventHandler(work_completeTask);
@@ -241,7 +241,7 @@ namespace sellario
 
         /// <summary>
         /// Runs back on the UI thread. On success the page reloads today's tasks with
-        /// loadTodayTask(). On failure the list box gets event 3 with the same task. The checkbox
+        /// loadTodayTask(). On failure the list box gets TaskCompleteFailed_EventCode with the same task. The checkbox
         /// itself is never reset here.
         /// </summary>
         private void complete_completeTask(object sender, RunWorkerCompletedEventArgs e)
@@ -260,7 +260,7 @@ namespace sellario
             }
             else
             {
-                mListBox.onItemEvent(3, mTaskInfo);
+                mListBox.onItemEvent(Define.TaskCompleteFailed_EventCode, mTaskInfo);
             }
         }
 
@@ -274,7 +274,7 @@ namespace sellario
             {
                 TaskInfo taskInfo = (TaskInfo)mItemData;
 
-                mListBox.onItemEvent(2, taskInfo);
+                mListBox.onItemEvent(Define.TaskStart_EventCode, taskInfo);
 
                 startBtn.Visibility = Visibility.Hidden;
 
