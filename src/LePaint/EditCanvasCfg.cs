@@ -12,7 +12,7 @@ namespace LePaint
 
         static public System.Windows.Media.Brush CurrentBrushColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 0, 0));
         static public double CurrentBrushThickness = 2;
-        static public Font CurrentFont = new Font("", (float)16);
+        static public Font CurrentFont = new Font("", 16);
 
         /// <summary>
         /// Half the stroke plus 2; with thickness 2 this gives 3.

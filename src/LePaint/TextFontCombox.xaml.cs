@@ -36,7 +36,7 @@ namespace LePaint
             ComboBox combo = (ComboBox)sender;
             // Every item is a string of decimal digits, so base-10 parsing succeeds for each
             // listed size.
-            EditCanvasCfg.CurrentFont = new System.Drawing.Font("", (float)Convert.ToInt16(combo.SelectedItem.ToString(), 10));
+            EditCanvasCfg.CurrentFont = new System.Drawing.Font("", Convert.ToInt16(combo.SelectedItem.ToString(), 10));
         }
 
     }

@@ -65,7 +65,7 @@ namespace LePaint
             Children.Add(tb);
             textBoxList.Add(tb);
             TextBox t1 = sellario.Function.GetChildObject<TextBox>(tb, "tb");
-            t1.FontSize = (double)EditCanvasCfg.CurrentFont.Size;
+            t1.FontSize = EditCanvasCfg.CurrentFont.Size;
             t1.Foreground = EditCanvasCfg.CurrentBrushColor;
             t1.Focus();
         }

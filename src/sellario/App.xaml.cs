@@ -140,8 +140,7 @@ namespace sellario
 
         public static void exitApp()
         {
-            App app = (App)Application.Current;
-            app.Shutdown();
+            Application.Current.Shutdown();
         }
 
         public void onExit(object sender, ExitEventArgs e)

@@ -112,15 +112,11 @@ namespace sellario
         {
             System.Timers.Timer t = (System.Timers.Timer)source;
             t.Stop();
-            BaseWindow win = this;
-            if (win != null)
-            {
-                win.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
-                            new ThreadStart(delegate()
-                            {
-                                win.Topmost = false;
-                            }));
-            }
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal,
+                        new ThreadStart(delegate()
+                        {
+                            Topmost = false;
+                        }));
         }
 
         public void minimize()

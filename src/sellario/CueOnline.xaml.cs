@@ -222,7 +222,7 @@ namespace sellario
             doubleAnimation.To = CueShowLength;
             doubleAnimation.Duration = TimeSpan.FromSeconds(0.5);
 
-            Storyboard.SetTarget(doubleAnimation, (DependencyObject)this);
+            Storyboard.SetTarget(doubleAnimation, this);
             Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(System.Windows.Window.TopProperty));
             storyboard.Children.Add(doubleAnimation);
 
@@ -241,7 +241,7 @@ namespace sellario
             doubleAnimation.To = 0;
             doubleAnimation.Duration = TimeSpan.FromSeconds(0.5);
 
-            Storyboard.SetTarget(doubleAnimation, (DependencyObject)this);
+            Storyboard.SetTarget(doubleAnimation, this);
             Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(System.Windows.Window.TopProperty));
             storyboard.Children.Add(doubleAnimation);
 

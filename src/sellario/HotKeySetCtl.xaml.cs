@@ -161,7 +161,6 @@ namespace sellario
                 //消息识别
                 if (hotKeyCtl == msgHotKeyCtl)
                 {
-                    string srcText = Config.getConfigString(Define.msgHotKeyValKey);
                     Config.setConfigString(Define.msgHotKeyValKey, hotKeyCtl.Text);//保存到配置文件
                     updateHotkey(msgHotKeyCtl, msgHotKeyLb, ref webWnd.capMsgHotKeyVal);
                     updateHotkey(capScreenHotKeyCtl, capScreenHotKeyLb, ref webWnd.capScreenHotKeyVal);
@@ -170,7 +169,6 @@ namespace sellario
                 }
                 else if (hotKeyCtl == capScreenHotKeyCtl)//截图热键
                 {
-                    string srcText = Config.getConfigString(Define.capScreenHotKeyValKey);
                     Config.setConfigString(Define.capScreenHotKeyValKey, hotKeyCtl.Text);//保存到配置文件
                     updateHotkey(capScreenHotKeyCtl, capScreenHotKeyLb, ref webWnd.capScreenHotKeyVal);
                     updateHotkey(msgHotKeyCtl, msgHotKeyLb, ref webWnd.capMsgHotKeyVal);
@@ -179,7 +177,6 @@ namespace sellario
                 }
                 else if (hotKeyCtl == mainWndHotKeyCtl)//推送通主窗口
                 {
-                    string srcText = Config.getConfigString(Define.mainWndHotKeyValKey);
                     Config.setConfigString(Define.mainWndHotKeyValKey, hotKeyCtl.Text);//保存到配置文件
                     updateHotkey(mainWndHotKeyCtl, mianWndHotKeyLb, ref webWnd.mainWndHotKeyVal);
                     updateHotkey(msgHotKeyCtl, msgHotKeyLb, ref webWnd.capMsgHotKeyVal);
@@ -188,7 +185,6 @@ namespace sellario
                 }
                 else if (hotKeyCtl == infoWndHotKeyCtl)//通讯信息窗口
                 {
-                    string srcText = Config.getConfigString(Define.infoWndHotKeyValKey);
                     Config.setConfigString(Define.infoWndHotKeyValKey, hotKeyCtl.Text);//保存到配置文件
                     updateHotkey(infoWndHotKeyCtl, infoWndHotKeyLb, ref webWnd.infoWndHotKeyVal);
                     updateHotkey(msgHotKeyCtl, msgHotKeyLb, ref webWnd.capMsgHotKeyVal);
