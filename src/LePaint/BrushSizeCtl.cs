@@ -18,8 +18,8 @@ namespace LePaint
         private void onThicknessBtnClicked(object sender, RoutedEventArgs e)
         {
             sellario.ImageToggleButton btn = (sellario.ImageToggleButton)sender;
-            int txt = Convert.ToInt32(btn.Tag.ToString(), 10);
-            EditCanvasCfg.CurrentBrushThickness = txt;
+            int thickness = Convert.ToInt32(btn.Tag.ToString(), 10);
+            EditCanvasCfg.CurrentBrushThickness = thickness;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace sellario
             return screen;
         }
 
-        public static double CurScreenWidth(System.Windows.Window winOfTheScreen)
+        public static double CurScreenBoundsX(System.Windows.Window winOfTheScreen)
         {
             IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(winOfTheScreen).Handle;
             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(hwnd);
@@ -60,8 +60,8 @@ namespace sellario
             var workingRect = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
             var size = workingRect.Size;
 
-            LocationWindow.WindowWidth = (double)size.Width;
-            LocationWindow.WindowHeight = (double)System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Height;
+            LocationWindow.WindowWidth = size.Width;
+            LocationWindow.WindowHeight = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Height;
 
             LocationWindow.smallScreenWidth = 1360;
             LocationWindow.smallScreenHeight = 768;

@@ -161,14 +161,14 @@ namespace sellario
             
             if (chatData != null)
             {
-                bool isVisible = this.isMinimize || curWindow == null;
+                bool isOutOfSight = this.isMinimize || curWindow == null;
                 if (User.Me().Com_info != null && chatData.isMsgFromCompany(User.Me().Com_info.Id)) 
                 {
                     if (!(chatData.isMsgFromUser(User.Me().Id) && isFilterSelfMsg(chatData))) 
                     {
                         if (CueOnline.canShowCueOnline(chatData))
                         {
-                            if (isVisible)
+                            if (isOutOfSight)
                             {
                                 NotifyIcon.flashIcon();
                             }
@@ -278,7 +278,7 @@ namespace sellario
         private void OnScreenCaputred(object sender, ScreenCaputredEventArgs e)
         {
             lastSize = new Size(e.Bmp.Width, e.Bmp.Height);
-            BitmapSource bmp = (BitmapSource)e.Bmp;
+            BitmapSource bmp = e.Bmp;
             try {
                 System.Windows.Clipboard.SetImage(bmp);
             } catch(Exception) {
@@ -330,7 +330,7 @@ namespace sellario
         {
             switch (msg)
             {
-                case (int)Win32.WM_HOTKEY:
+                case Win32.WM_HOTKEY:
                     {
                         int cur_HotKeyVal = wParam.ToInt32();
                         if (cur_HotKeyVal == capScreenHotKeyVal) {
