@@ -68,10 +68,10 @@ namespace sellario
 
         public static void saveObjectWithCompanyFileName(object obj, bool immediate, string filename)
         {
-            string userPath = Define.getUserCompanyPath();
-            if (!Function.isEmptyString(userPath))
+            string companyPath = Define.getUserCompanyPath();
+            if (!Function.isEmptyString(companyPath))
             {
-                string path = userPath + filename;
+                string path = companyPath + filename;
                 if (immediate)
                 {
                     doSaveObject(obj, path);
@@ -85,10 +85,10 @@ namespace sellario
 
         public static object readObjectWithCompanyFileName(string filename)
         {
-            string userPath = Define.getUserCompanyPath();
-            if (!Function.isEmptyString(userPath))
+            string companyPath = Define.getUserCompanyPath();
+            if (!Function.isEmptyString(companyPath))
             {
-                string path = userPath + filename;
+                string path = companyPath + filename;
                 return readObject(path);
             }
             return null;

@@ -29,14 +29,14 @@ namespace sellario
 
         public int CompareTo(object obj)
         {
-            FeedItem info2 = (FeedItem)obj;
-            long temp1, temp2;
+            FeedItem other = (FeedItem)obj;
+            long ticks, otherTicks;
             DateTime dt = DateTime.Parse(this.Created_normal);
-            temp1 = dt.Ticks;
-            dt = DateTime.Parse(info2.Created_normal);
-            temp2 = dt.Ticks;
-            if (temp1 == temp2) return 0;
-            else if (temp1 <= temp2) return 1;
+            ticks = dt.Ticks;
+            dt = DateTime.Parse(other.Created_normal);
+            otherTicks = dt.Ticks;
+            if (ticks == otherTicks) return 0;
+            else if (ticks <= otherTicks) return 1;
             return -1;
         }
     }

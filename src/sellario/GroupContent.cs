@@ -325,18 +325,18 @@ namespace sellario
         /// </summary>
         public int CompareTo(object obj)
         {
-            TaskInfo item2 = obj as TaskInfo;
-            if (Statu.Equals(Define.JOB_STATE_EXPIRE) && item2.Statu.Equals(Define.JOB_STATE_EXPIRE))
+            TaskInfo other = obj as TaskInfo;
+            if (Statu.Equals(Define.JOB_STATE_EXPIRE) && other.Statu.Equals(Define.JOB_STATE_EXPIRE))
             {
 
 
-                long value = getSortValueKey();
-                long value2 = item2.getSortValueKey();
-                if (value == value2)
+                long expiredKey = getSortValueKey();
+                long otherExpiredKey = other.getSortValueKey();
+                if (expiredKey == otherExpiredKey)
                 {
                     return 0;
                 }
-                else if (value <= value2)
+                else if (expiredKey <= otherExpiredKey)
                 {
                     return -1;
                 }
@@ -349,17 +349,17 @@ namespace sellario
             {
                 return -1;
             }
-            else if (item2.Statu.Equals(Define.JOB_STATE_EXPIRE))
+            else if (other.Statu.Equals(Define.JOB_STATE_EXPIRE))
             {
                 return 1;
             }
-            long value1 = getSortValueKey();
-            long value22 = item2.getSortValueKey();
-            if (value1 == value22)
+            long key = getSortValueKey();
+            long otherKey = other.getSortValueKey();
+            if (key == otherKey)
             {
                 return 0;
             }
-            else if (value1 <= value22)
+            else if (key <= otherKey)
             {
                 return -1;
             }

@@ -29,7 +29,7 @@ namespace sellario
             BaseWindow window = (BaseWindow)System.Windows.Window.GetWindow(image);
             if (window != null)
             {
-                window.imageCache.setImageWithUrl((Image)o, (string)e.NewValue);
+                window.imageCache.setImageWithUrl(image, (string)e.NewValue);
             }
         }
     }

@@ -195,13 +195,11 @@ namespace sellario
         return null;
       }
 
-      String status = "5-complete";
-
       RestRequest request = new RestRequest(CompleteTaskUrl, Method.POST);
       request.AddParameter("user_id", getCurrentUserId());
       request.AddParameter("token", getCurrentUserToken());
       request.AddParameter("task_id", taskID);
-      request.AddParameter("statu", status);
+      request.AddParameter("statu", Define.JOB_OWNER_STATE_COMPLETE);
       request.AddParameter("descr", "");
 
       BaseContent result = httpPost<BaseContent>(request);

@@ -152,7 +152,7 @@ namespace sellario
             {
                 // 3 分钟更新一次
                 var diff = DateTime.Now - lastRefreshTime;
-                var elaspeMinute = diff.Ticks / (10000000L * 60);
+                var elaspeMinute = diff.Ticks / TimeSpan.TicksPerMinute;
                 if (elaspeMinute >= 3)
                 {
                     Dispatcher.BeginInvoke(new Action(requestForUpdateInfoList));
