@@ -74,8 +74,7 @@ namespace sellario
 
         private void work_getVersionInfo(Object sender, DoWorkEventArgs e)
         {
-            VersionInfo result = NetWork.getVersionInfo();
-            e.Result = result;
+            e.Result = NetWork.getVersionInfo();
         }
 
         private void complete_getVersionInfo(Object sender, RunWorkerCompletedEventArgs e)

@@ -77,8 +77,7 @@ namespace sellario
                 else
                 {
                     workerThread = Thread.CurrentThread;
-                    object result = doBackgroundMethod();
-                    e.Result = result;
+                    e.Result = doBackgroundMethod();
                 }
             }
             catch (ThreadAbortException)
@@ -99,10 +98,9 @@ namespace sellario
         {
             if(!e.Cancelled) 
             {
-                Object result = e.Result;
                 if (onPostExecuteMethod != null)
                 {
-                    onPostExecuteMethod(result);
+                    onPostExecuteMethod(e.Result);
                 }
             }
         }

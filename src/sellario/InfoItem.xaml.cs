@@ -198,9 +198,7 @@ namespace sellario
         private void work_setDailyLogReaded(object sender, DoWorkEventArgs e)
         {
             FeedItem feedItem = (FeedItem)mItemData;
-            BaseContent json = NetWork.setDailyLogReaded(feedItem.Params.Identify_id, feedItem.Feed_id, feedItem.Module);
-
-            e.Result = json;
+            e.Result = NetWork.setDailyLogReaded(feedItem.Params.Identify_id, feedItem.Feed_id, feedItem.Module);
         }
 
         /// <summary>
@@ -234,9 +232,7 @@ namespace sellario
 
         private void work_completeTask(object sender, DoWorkEventArgs e)
         {
-            BaseContent json = NetWork.completeTask(mTaskInfo.Id);
-
-            e.Result = json;
+            e.Result = NetWork.completeTask(mTaskInfo.Id);
         }
 
         /// <summary>
@@ -253,9 +249,7 @@ namespace sellario
                 WebMainWindow webMainWindow = BaseWindow.getWindow<WebMainWindow>();
                 if (webMainWindow != null)
                 {
-                    string js = "loadTodayTask()";
-
-                    webMainWindow.ExcuteScriptAsync(js);
+                    webMainWindow.ExcuteScriptAsync("loadTodayTask()");
                 }
             }
             else
@@ -296,17 +290,13 @@ namespace sellario
 
             if (e.Argument.ToString() == "开始")
             {
-                WorkingTaskContent json = NetWork.checkInWork(taskInfo.Id, taskInfo.Content);
-
-                e.Result = json;
+                e.Result = NetWork.checkInWork(taskInfo.Id, taskInfo.Content);
             }
             else
             {
                 if (QuickTaskWindow.workingTask != null)
                 {
-                    BaseContent json = NetWork.checkOutWork(QuickTaskWindow.workingTask.Id);
-
-                    e.Result = json;
+                    e.Result = NetWork.checkOutWork(QuickTaskWindow.workingTask.Id);
                 }
             }
         }

@@ -14,8 +14,7 @@ namespace sellario
         public static System.Windows.Forms.Screen CurScreen(System.Windows.Window winOfTheScreen)
         {
             IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(winOfTheScreen).Handle;
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(hwnd);
-            return screen;
+            return System.Windows.Forms.Screen.FromHandle(hwnd);
         }
 
         public static double CurScreenBoundsX(System.Windows.Window winOfTheScreen)
@@ -35,8 +34,7 @@ namespace sellario
         public static System.Windows.Forms.Screen CurScreenWithRect(System.Windows.Rect rect)
         {
             System.Drawing.Point dpoint = new System.Drawing.Point((int)rect.Left, (int)rect.Top);
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(dpoint);
-            return screen;
+            return System.Windows.Forms.Screen.FromPoint(dpoint);
         }
 
         public static double GetCurScreenWidth(System.Windows.Window winOfTheScreen)

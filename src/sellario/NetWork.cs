@@ -100,8 +100,7 @@ namespace sellario
         return null;
       }
 
-      T t = Function.JsonToObject<T>(result);
-      return t;
+      return Function.JsonToObject<T>(result);
     }
 
     public static T httpPost<T>(RestRequest request) where T : class
@@ -118,8 +117,7 @@ namespace sellario
         return null;
       }
 
-      T t = Function.JsonToObject<T>(result);
-      return t;
+      return Function.JsonToObject<T>(result);
     }
 
     public static T httpPostWithClient<T>(RestRequest request, RestClient httpClient) where T : class
@@ -133,8 +131,7 @@ namespace sellario
         return null;
       }
 
-      T t = Function.JsonToObject<T>(result);
-      return t;
+      return Function.JsonToObject<T>(result);
     }
 
     public static String handleEncodeResult(String result)
@@ -162,8 +159,7 @@ namespace sellario
       request.AddParameter("loginname", account);
       request.AddParameter("pass", encode_password);
 
-      RegisterUserInfo result = httpPost<RegisterUserInfo>(request);
-      return result;
+      return httpPost<RegisterUserInfo>(request);
     }
     /************************************************用户模块 END**********************************************/
 
@@ -184,8 +180,7 @@ namespace sellario
       request.AddParameter("company_id", User.Me().Com_info.Id);
       request.AddParameter("start_date", startDate);
 
-      CreateTaskResultContent result = httpPost<CreateTaskResultContent>(request);
-      return result;
+      return httpPost<CreateTaskResultContent>(request);
     }
 
     public static BaseContent completeTask(String taskID)
@@ -202,8 +197,7 @@ namespace sellario
       request.AddParameter("statu", Define.JOB_OWNER_STATE_COMPLETE);
       request.AddParameter("descr", "");
 
-      BaseContent result = httpPost<BaseContent>(request);
-      return result;
+      return httpPost<BaseContent>(request);
     }
     /************************************************任务模块 END**********************************************/
 
@@ -224,8 +218,7 @@ namespace sellario
       request.AddParameter("timer", "60");
       request.AddParameter("type", "work");
       request.AddParameter("task_id", taskID);
-      WorkingTaskContent result = httpPost<WorkingTaskContent>(request);
-      return result;
+      return httpPost<WorkingTaskContent>(request);
     }
 
     public static BaseContent checkOutWork(String workId)
@@ -241,8 +234,7 @@ namespace sellario
       request.AddParameter("company_id", User.Me().Com_info.Id);
       request.AddParameter("work_id", workId);
 
-      BaseContent result = httpPost<BaseContent>(request);
-      return result;
+      return httpPost<BaseContent>(request);
     }
     /************************************************工作模块 END**********************************************/
 
@@ -262,8 +254,7 @@ namespace sellario
         return null;
       }
 
-      VersionInfo t = Function.JsonToObject<VersionInfo>(result);
-      return t;
+      return Function.JsonToObject<VersionInfo>(result);
     }
 
     public static WorkingTaskContent getNowWorking()
@@ -278,8 +269,7 @@ namespace sellario
       request.AddParameter("token", getCurrentUserToken());
       request.AddParameter("company_id", User.Me().Com_info.Id);
 
-      WorkingTaskContent result = httpPost<WorkingTaskContent>(request);
-      return result;
+      return httpPost<WorkingTaskContent>(request);
     }
 
     public static CusAppContent getAppsByUid()
@@ -294,8 +284,7 @@ namespace sellario
       request.AddParameter("token", getCurrentUserToken());
       request.AddParameter("company_id", User.Me().Com_info.Id);
 
-      CusAppContent result = httpPost<CusAppContent>(request);
-      return result;
+      return httpPost<CusAppContent>(request);
     }
 
     public static DynamicInfoContent getNotReadFeedsAndFlows()
@@ -310,8 +299,7 @@ namespace sellario
       buffer.Append("&token=" + getCurrentUserToken());
       buffer.Append("&company_id=" + User.Me().Com_info.Id);
 
-      DynamicInfoContent result = httpGet<DynamicInfoContent>(buffer.ToString());
-      return result;
+      return httpGet<DynamicInfoContent>(buffer.ToString());
     }
 
     public static DynamicInfoContent getDynamicInfoContent()
@@ -329,8 +317,7 @@ namespace sellario
       buffer.Append("&limit=20");
       buffer.Append("&page=1");
 
-      DynamicInfoContent result = httpGet<DynamicInfoContent>(buffer.ToString());
-      return result;
+      return httpGet<DynamicInfoContent>(buffer.ToString());
     }
 
     public static CompanyListContent getCompanyList()
@@ -343,9 +330,7 @@ namespace sellario
       buffer.Append("user_id=" + getCurrentUserId());
       buffer.Append("&token=" + getCurrentUserToken());
 
-      CompanyListContent result = httpGet<CompanyListContent>(buffer.ToString());
-
-      return result;
+      return httpGet<CompanyListContent>(buffer.ToString());
     }
 
     public static TaskInfoListContent getTaskInfoList()
@@ -363,8 +348,7 @@ namespace sellario
       buffer.Append("&page=" + Define.Page);
       buffer.Append("&complete_only=0");
 
-      TaskInfoListContent result = httpGet<TaskInfoListContent>(buffer.ToString());
-      return result;
+      return httpGet<TaskInfoListContent>(buffer.ToString());
     }
 
     public static CompanySyncInfo GetInfo4Sync(String company_id, String group_version, String msg_last_time)
@@ -378,8 +362,7 @@ namespace sellario
       request.AddParameter("system", "windows");
       request.AddParameter("version", Define.VERSION_NAME);
 
-      CompanySyncInfo result = httpPost<CompanySyncInfo>(request);
-      return result;
+      return httpPost<CompanySyncInfo>(request);
     }
 
     public static BaseContent setDailyLogReaded(String identifyId, String feedId, String module)
@@ -397,8 +380,7 @@ namespace sellario
       buffer.Append("&feed_id=" + feedId);
       buffer.Append("&module=" + module);
 
-      BaseContent result = httpGet<BaseContent>(buffer.ToString());
-      return result;
+      return httpGet<BaseContent>(buffer.ToString());
     }
     /************************************************详细信息 END**********************************************/
 
@@ -411,8 +393,7 @@ namespace sellario
       request.AddParameter("system", "windows");
       RestClient errorClient = new RestClient("https://api.workspace.example/groups");
 
-      BaseContent result = httpPostWithClient<BaseContent>(request, errorClient);
-      return result;
+      return httpPostWithClient<BaseContent>(request, errorClient);
     }
 
     /************************************************错误日志 END**********************************************/

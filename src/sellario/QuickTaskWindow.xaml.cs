@@ -196,8 +196,7 @@ namespace sellario
 
         public static void work_getTaskInfoes(object sender, DoWorkEventArgs e)
         {
-            TaskInfoListContent result = NetWork.getTaskInfoList();
-            e.Result = result;
+            e.Result = NetWork.getTaskInfoList();
         }
 
         public static void complete_getTaskInfoes(object sender, RunWorkerCompletedEventArgs e)
@@ -231,8 +230,7 @@ namespace sellario
 
         public static void work_getDynamicInfoes(object sender, DoWorkEventArgs e)
         {
-            DynamicInfoContent result = NetWork.getNotReadFeedsAndFlows();
-            e.Result = result;
+            e.Result = NetWork.getNotReadFeedsAndFlows();
         }
 
         public static void complete_getDynamicInfoes(object sender, RunWorkerCompletedEventArgs e)
@@ -265,8 +263,7 @@ namespace sellario
         /// </summary>
         public static void work_checkWorkingTask(object sender, DoWorkEventArgs e)
         {
-            WorkingTaskContent result = NetWork.getNowWorking();
-            e.Result = result;
+            e.Result = NetWork.getNowWorking();
         }
 
         public static void complete_checkWorkingTask(object sender, RunWorkerCompletedEventArgs e)
@@ -423,8 +420,7 @@ namespace sellario
 
         private void work_createNewTask(object sender, DoWorkEventArgs e)
         {
-            CreateTaskResultContent result = NetWork.newCreateTsk(mTaskContent, mTaskStartDate, mEndStartDate);
-            e.Result = result;
+            e.Result = NetWork.newCreateTsk(mTaskContent, mTaskStartDate, mEndStartDate);
         }
 
         // 新建任务完成
@@ -439,8 +435,7 @@ namespace sellario
                 if (web != null)
                 {
                     // 刷新网页
-                    var strJs = "loadTodayTask()";
-                    web.ExcuteScriptAsync(strJs);
+                    web.ExcuteScriptAsync("loadTodayTask()");
                 }
                 allTaskInfoList.Insert(0, result.Data);
                 refreshListView();

@@ -29,8 +29,7 @@ namespace sellario
 
         private void work_getVersionInfo(object sender, DoWorkEventArgs e)
         {
-            VersionInfo versionInfo = NetWork.getVersionInfo();
-            e.Result = versionInfo;
+            e.Result = NetWork.getVersionInfo();
         }
 
         private void complete_getVersionInfo(object sender, RunWorkerCompletedEventArgs e)

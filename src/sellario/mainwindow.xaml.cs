@@ -39,8 +39,7 @@ namespace sellario
         private void work_login(Object sender, DoWorkEventArgs e)
         {
             SimpleJson.JsonObject param = (SimpleJson.JsonObject)e.Argument;
-            RegisterUserInfo result = NetWork.newLogin((String)param["account"], (String)param["password"]);
-            e.Result = result;
+            e.Result = NetWork.newLogin((String)param["account"], (String)param["password"]);
         }
         private void complete_login(Object sender, RunWorkerCompletedEventArgs e)
         {

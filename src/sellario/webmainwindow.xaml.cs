@@ -140,13 +140,11 @@ namespace sellario
         }
         public void onConnectEntered(bool error)
         {
-            string js = "enterBack(" + (error ? "true" : "false") + ")";
-            cefWebView.webBrowser.ExecuteScriptAsync(js);
+            cefWebView.webBrowser.ExecuteScriptAsync("enterBack(" + (error ? "true" : "false") + ")");
         }
         public void onConnectFail()
         {
-            string js = "viewUtil.showDisconnect()";
-            cefWebView.webBrowser.ExecuteScriptAsync(js);
+            cefWebView.webBrowser.ExecuteScriptAsync("viewUtil.showDisconnect()");
         }
         public void onRecvChat(string json)
         {
@@ -177,8 +175,7 @@ namespace sellario
                     }
                 }
             }
-            string funcName = "handleMessage("+ json + ")";
-            cefWebView.webBrowser.ExecuteScriptAsync(funcName);
+            cefWebView.webBrowser.ExecuteScriptAsync("handleMessage("+ json + ")");
         }
         private bool isFilterSelfMsg(ChatData chatData) 
         {
@@ -338,8 +335,7 @@ namespace sellario
                         } else if (cur_HotKeyVal == capMsgHotKeyVal) {
                             Thread.Sleep(300);
                             showAndActivate();
-                            string js = "showMessageBox(true,false,true)";
-                            ExcuteScriptAsync(js);
+                            ExcuteScriptAsync("showMessageBox(true,false,true)");
                             NotifyIcon.stopFlashIcon();
                             CueOnline cueOnlineWnd = BaseWindow.getWindow<CueOnline>();
                             if (cueOnlineWnd != null)

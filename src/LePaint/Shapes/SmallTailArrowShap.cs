@@ -171,8 +171,7 @@ namespace LePaint.Shapes
             double rX = endPoint.X - startPoint.X;
             double rY = endPoint.Y - startPoint.Y;
             double angle = Math.Atan2(rY, rX);
-            int pAngle = (int)(180 * angle / Math.PI);
-            return pAngle;
+            return (int)(180 * angle / Math.PI);
         }
 
 
