@@ -18,8 +18,7 @@ namespace LePaint
         private void onThicknessBtnClicked(object sender, RoutedEventArgs e)
         {
             sellario.ImageToggleButton btn = (sellario.ImageToggleButton)sender;
-            int thickness = Convert.ToInt32(btn.Tag.ToString(), 10);
-            EditCanvasCfg.CurrentBrushThickness = thickness;
+            EditCanvasCfg.CurrentBrushThickness = Convert.ToInt32(btn.Tag.ToString(), 10);
         }
     }
 }
